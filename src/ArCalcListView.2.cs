@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace ArCalcDotNetDll
 {
-  public class ArCalcListView : ListView
+  public partial class ArCalcListView : ListView
   {
     private IContainer components = null;
 
@@ -33,13 +33,6 @@ namespace ArCalcDotNetDll
       base.Dispose( disposing);
     }
 
-    public ArCalcListView()
-      : base()
-    {
-      components = new System.ComponentModel.Container();
-      m_iLague = new System.Windows.Forms.ImageList( this.components);
-    }
-
     public void InitControl()
     {
       DoubleBuffered = true;
@@ -55,7 +48,7 @@ namespace ArCalcDotNetDll
 
       IntPtr extStyle = ArCalcWin32.SendMessage( Handle, ArCalcWin32.LVM_GETEXTENDEDLISTVIEWSTYLE, IntPtr.Zero, IntPtr.Zero);
 
-      extStyle = extStyle | ArCalcWin32.LVS_EX_DOUBLEBUFFER | ArCalcWin32.LVS_EX_SUBITEMIMAGES | ArCalcWin32.LVS_EX_FULLROWSELECT | ArCalcWin32.LVS_EX_TRACKSELECT | ArCalcWin32.LVS_EX_AUTOAUTOARRANGE;
+      extStyle = (IntPtr)((int)extStyle | ArCalcWin32.LVS_EX_DOUBLEBUFFER | ArCalcWin32.LVS_EX_SUBITEMIMAGES | ArCalcWin32.LVS_EX_FULLROWSELECT | ArCalcWin32.LVS_EX_TRACKSELECT | ArCalcWin32.LVS_EX_AUTOAUTOARRANGE);
 
       ArCalcWin32.SendMessage( Handle, ArCalcWin32.LVM_SETEXTENDEDLISTVIEWSTYLE, IntPtr.Zero, extStyle);
 

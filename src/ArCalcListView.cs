@@ -25,7 +25,7 @@ namespace ArCalcDotNetDll
 	/// <summary>
 	/// ListView mit In-Place-Editierung einzelner Zellen per TextBox oder ComboBox.
 	/// </summary>
-	public class ArCalcListView : System.Windows.Forms.ListView
+	public partial class ArCalcListView : System.Windows.Forms.ListView
 	{
 
 		// Nachricht zum Ermitteln des Subitem-Rechtecks.
@@ -72,6 +72,9 @@ namespace ArCalcDotNetDll
 
 		public ArCalcListView()
 		{
+			components = new System.ComponentModel.Container();
+			m_iLague = new System.Windows.Forms.ImageList( this.components);
+
 			// m_textbox initialisieren.
 			m_textBox.Visible = false;
 			m_textBox.BorderStyle = BorderStyle.FixedSingle;
