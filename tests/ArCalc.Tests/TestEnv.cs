@@ -116,19 +116,24 @@ namespace ArCalc.Tests
     /// <summary>
     /// beantwortet die nächsten modalen Dialoge der Reihe nach; was danach noch offen ist, wird abgebrochen
     /// </summary>
+    private static Timer s_timer;
+
     public static List<string> Answer(params Action<Form>[] actions)
     {
       Queue<Action<Form>> queue = new Queue<Action<Form>>(actions);
       HashSet<Form> handled = new HashSet<Form>();
       List<string> seen = new List<string>();
-      Timer timer = new Timer { Interval = 50 };
+      if (s_timer != null)
+        s_timer.Dispose();
+      Timer timer = s_timer = new Timer { Interval = 50 };
       timer.Tick += (s, e) =>
       {
         Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !handled.Contains(f));
         if (form == null)
           return;
         handled.Add(form);
-        seen.Add(form.Text + ": " + string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+        FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+        seen.Add(form.Text + ": " + (message == null ? string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) : message.GetValue(form)));
         if (queue.Count == 0)
         {
           form.DialogResult = DialogResult.Abort;
