@@ -109,7 +109,7 @@ namespace ArCalcDotNetDll
             TreeNode found = m_tv.FindNode(costElement.Name);
             if (found != null)
             {
-                m_tv.Nodes.Remove(found);
+                found.Remove();
             }
             m_tv.EndUpdate();
         }

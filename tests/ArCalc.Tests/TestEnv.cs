@@ -139,7 +139,8 @@ namespace ArCalc.Tests
           form.DialogResult = DialogResult.Abort;
           return;
         }
-        queue.Dequeue()(form);
+        Action<Form> action = queue.Dequeue();
+        form.BeginInvoke(new Action(() => action(form)));
       };
       timer.Start();
       return seen;
