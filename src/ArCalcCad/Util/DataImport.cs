@@ -232,7 +232,7 @@ namespace ArCalcCad.Util
                 Formula = formula,
                 Conditions = condition,
                 CraftId = craft.Id,
-                Prio = fields.Length > 6 ? Number(fields, 6) : 0
+                Prio = fields.Length > 6 && fields[6].Trim().Length > 0 ? Number(fields, 6) : 0
             });
         }
 
