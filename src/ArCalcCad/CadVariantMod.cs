@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DbInterfaceDotNet;
 
 namespace ArCalcCad
@@ -31,11 +32,18 @@ namespace ArCalcCad
         /// </summary>
         public SortedList<string, CadObjectMod> SortedValues(string kind)
         {
-            SortedList<string, CadObjectMod> sorted = new SortedList<string, CadObjectMod>();
             List<CadObjectMod> list;
-            if (kind != null && TryGetValue(kind, out list))
-                foreach (CadObjectMod cadObject in list)
-                    sorted[cadObject.DisplayText] = cadObject;
+            return ByDisplayText(kind != null && TryGetValue(kind, out list) ? list : new List<CadObjectMod>());
+        }
+
+        /// <summary>
+        /// Objekte nach ihrem (eindeutigen) Anzeigetext
+        /// </summary>
+        public static SortedList<string, CadObjectMod> ByDisplayText(IEnumerable<CadObjectMod> cadObjects)
+        {
+            SortedList<string, CadObjectMod> sorted = new SortedList<string, CadObjectMod>();
+            foreach (CadObjectMod cadObject in cadObjects)
+                sorted[cadObject.DisplayText] = cadObject;
             return sorted;
         }
     }
@@ -54,14 +62,7 @@ namespace ArCalcCad
 
         public SortedList<string, CadObjectMod> SortedObjects
         {
-            get
-            {
-                SortedList<string, CadObjectMod> sorted = new SortedList<string, CadObjectMod>();
-                foreach (List<CadObjectMod> list in ObjectKinds.Values)
-                    foreach (CadObjectMod cadObject in list)
-                        sorted[cadObject.DisplayText] = cadObject;
-                return sorted;
-            }
+            get { return CadObjectsByKind.ByDisplayText(ObjectKinds.Values.SelectMany(list => list)); }
         }
     }
 

@@ -77,13 +77,15 @@ namespace ArCalcCost
                 return 0;
             ListViewItem lvi = listView.Items[item];
             Rectangle bounds = lvi.Bounds;
-            int left = bounds.Left;
-            for (int i = 0; i < subItem; i++)
-                left += listView.Columns[i].Width;
-            if (subItem < lvi.SubItems.Count && subItem > 0)
+            if (subItem > 0 && subItem < lvi.SubItems.Count)
                 bounds = lvi.SubItems[subItem].Bounds;
             else if (subItem > 0)
+            {
+                int left = bounds.Left;
+                for (int i = 0; i < subItem; i++)
+                    left += listView.Columns[i].Width;
                 bounds = new Rectangle(left, bounds.Top, listView.Columns[subItem].Width, bounds.Height);
+            }
             rect.left = bounds.Left;
             rect.top = bounds.Top;
             rect.right = bounds.Right;

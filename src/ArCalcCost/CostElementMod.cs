@@ -52,13 +52,7 @@ namespace ArCalcCost
 
         public SortedList<string, CadObjectMod> SortedCadObjects
         {
-            get
-            {
-                SortedList<string, CadObjectMod> sorted = new SortedList<string, CadObjectMod>();
-                foreach (CadObjectMod cadObject in CadObjects.Values)
-                    sorted[cadObject.DisplayText] = cadObject;
-                return sorted;
-            }
+            get { return CadObjectsByKind.ByDisplayText(CadObjects.Values); }
         }
 
         public SortedList<string, CostAssignMod> SortedCostAssigns

@@ -31,12 +31,12 @@ namespace ArCalc.Tests
       TestEnv.Call(listView, "OnMouseUp", e);
     }
 
-    private static void Type(ArCalcListView listView, string text)
+    private static void Type(ArCalcListView listView, string text, char key = '\r')
     {
       TextBox textBox = TestEnv.Field<TextBox>(listView, "m_textBox");
       Assert.True(textBox.Visible);
       textBox.Text = text;
-      TestEnv.Call(listView, "textBox_KeyPress", textBox, new KeyPressEventArgs('\r'));
+      TestEnv.Call(listView, "textBox_KeyPress", textBox, new KeyPressEventArgs(key));
       TestEnv.Call(listView, "textBox_Leave", textBox, EventArgs.Empty);
     }
 
@@ -162,6 +162,9 @@ namespace ArCalc.Tests
         Type(listView, "neu");
         Assert.Equal("neu", listView.Items[1].SubItems[1].Text);
         Assert.Equal(1, changed);
+        DoubleClick(listView, 1, 1);
+        Type(listView, "verworfen", (char)27);
+        Assert.Equal("neu", listView.Items[1].SubItems[1].Text);
 
         DoubleClick(listView, 2, 2);
         ComboBox combo = TestEnv.Field<ComboBox>(listView, "m_combo");
