@@ -1,7 +1,9 @@
 namespace ArCalcDotNetDll
 {
+  using System;
   using utilUIDotNet.Controls.Basic;
 
+  [Serializable]
   public class ArCalcTreeNode : MultiSelTreeNode
   {
     public ArCalcTreeNode()

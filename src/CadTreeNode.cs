@@ -1,7 +1,12 @@
+using System;
 using ArCalcCad;
 
 namespace ArCalcDotNetDll
 {
+    /// <summary>
+    /// Knoten eines CAD-Objekts (auch Gebäude, Geschoss, Objektart); serialisierbar, damit er sich unter Mono ziehen lässt
+    /// </summary>
+    [Serializable]
     public class CadTreeNode : ArCalcTreeNode
     {
         public enum eTypes

@@ -90,6 +90,7 @@ namespace utilUIDotNet.Controls
 
 namespace utilUIDotNet.Controls.Basic
 {
+  [Serializable]
   public class MultiSelTreeNode : TreeNode
   {
     public enum eState

@@ -114,7 +114,8 @@ namespace ArCalcHost
         m_main.HandleDragDrop(e.X, e.Y, data, new List<string> { CadId((string)m_objects.Items[index]) });
       else if (handler != null && !handler(e.X, e.Y, data, ref effect))
         effect = DragDropEffects.None;
-      return effect;
+      // der Host zeigt an, was die Quelle erlaubt
+      return (effect & e.AllowedEffect) != 0 || effect == DragDropEffects.None ? effect : e.AllowedEffect;
     }
 
     /// <summary>

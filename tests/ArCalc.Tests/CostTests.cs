@@ -165,6 +165,8 @@ namespace ArCalc.Tests
       Assert.True(main.HandleDragDrop(0, 0, dropped, new List<string> { "D1" }));
       Assert.Equal(48, Cost("D1", "C4.01010101"));
 
+      // Mono zieht nur serialisierbare Daten
+      Assert.True(Tree("tvCad").FindNode("W2").Parent.GetType().IsSerializable);
       TestEnv.ListContainer.AddCadToEkg((CadTreeNode)Tree("tvCad").FindNode("W2").Parent, CostElementBroker.GetCostElementByName("C2.02010101"));
       Assert.Equal(1, Cost("W2", "C2.02010101"));
       Assert.Equal(8.4, Cost("W3", "C2.02010101"));
