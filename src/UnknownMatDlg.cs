@@ -12,7 +12,6 @@ namespace ArCalcDotNetDll
     /// </summary>
     public class UnknownMatDlg : FormDialog
     {
-        private const int m_attrId = ArCalcCadConst.AttrIdMaterial;
         private CadSubstValueTree m_substTree;
         private System.Windows.Forms.ListBox lbUnknown;
         private ArCalcTreeView tvMat;
@@ -30,7 +29,7 @@ namespace ArCalcDotNetDll
 
         private void UnknownMatDlg_Load(object sender, EventArgs e)
         {
-            m_substTree.InitTree(m_attrId);
+            m_substTree.InitTree(ArCalcCadConst.AttrIdMaterial);
             FillUnknown();
         }
 
@@ -41,7 +40,7 @@ namespace ArCalcDotNetDll
                 return;
             IEnumerable<string> unknown = CadVariantBroker.CadVariant.CadObjects.Values
                 .SelectMany(o => o.Attributes)
-                .Where(a => a.AttributeId == m_attrId && !string.IsNullOrEmpty(a.Value) && CadSubstValueBroker.GetOberbegriff(a.Value, m_attrId) == null)
+                .Where(a => a.AttributeId == ArCalcCadConst.AttrIdMaterial && !string.IsNullOrEmpty(a.Value) && CadSubstValueBroker.GetOberbegriff(a.Value, ArCalcCadConst.AttrIdMaterial) == null)
                 .Select(a => a.Value).Distinct(StringComparer.OrdinalIgnoreCase).OrderBy(v => v);
             foreach (string value in unknown)
                 lbUnknown.Items.Add(value);
@@ -49,13 +48,13 @@ namespace ArCalcDotNetDll
 
         private void btnOberbegriff_Click(object sender, EventArgs e)
         {
-            m_substTree.AddMatGruppe(m_attrId);
+            m_substTree.AddMatGruppe(ArCalcCadConst.AttrIdMaterial);
             FillUnknown();
         }
 
         private void btnSynonym_Click(object sender, EventArgs e)
         {
-            m_substTree.AddSynonym(m_attrId);
+            m_substTree.AddSynonym(ArCalcCadConst.AttrIdMaterial);
             FillUnknown();
         }
 
@@ -70,8 +69,8 @@ namespace ArCalcDotNetDll
             string name = lbUnknown.SelectedItem as string;
             if (node == null || name == null)
                 return;
-            CadSubstValueBroker.CreateSubstValue(name, m_attrId, true, node.Id);
-            m_substTree.InitTree(m_attrId);
+            CadSubstValueBroker.CreateSubstValue(name, ArCalcCadConst.AttrIdMaterial, true, node.Id);
+            m_substTree.InitTree(ArCalcCadConst.AttrIdMaterial);
             FillUnknown();
         }
 
@@ -85,7 +84,7 @@ namespace ArCalcDotNetDll
         {
             MatTreeNode node = e.Node as MatTreeNode;
             if (node != null)
-                node.EditCadSubstValue(m_attrId);
+                node.EditCadSubstValue(ArCalcCadConst.AttrIdMaterial);
             FillUnknown();
         }
 
