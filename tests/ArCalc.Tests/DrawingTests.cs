@@ -28,6 +28,7 @@ namespace ArCalc.Tests
     {
       string drawing;
       ArCalcMain main = TestEnv.Start(out drawing);
+      Assert.Null(CadTree.FindNode("R1"));
       int variantId = CadVariantBroker.CadVariant.Id;
       main.AssignCadObjects();
       main.SelectProject("P1", drawing, false);
