@@ -188,6 +188,7 @@ namespace ArCalcDotNetDll
 				// Initialisieren des combobox-Controls.
 				m_combo.Size = sz;
 				m_combo.Location = location;
+				PlaceOverList(m_combo, location);
 				m_combo.Items.Clear();
 
 				// Fuegen der Stringdaten hinzu.		
@@ -208,10 +209,21 @@ namespace ArCalcDotNetDll
 				// Initialisieren des textBox-Controls.
 				m_textBox.Size = sz;
 				m_textBox.Location = location;
+				PlaceOverList(m_textBox, location);
 				m_textBox.Text = Items[m_row].SubItems[m_col].Text;
 				m_textBox.Show();
 				m_textBox.Focus();
 			} catch (ArgumentOutOfRangeException) { }
+		}
+
+		// Editor ueber die Zelle legen: als Geschwister vor die ListView, denn unter Mono liegen deren eigene Fenster ueber ihren Kindern.
+		private void PlaceOverList(Control editor, Point location)
+		{
+			if (Parent == null)
+				return;
+			editor.Parent = Parent;
+			editor.Location = Parent.PointToClient(PointToScreen(location));
+			editor.BringToFront();
 		}
 
 		// mouseup wird hier verarbeitet.
@@ -363,6 +375,8 @@ namespace ArCalcDotNetDll
 				
 				// In jedemfall das Editieren beenden.
 				m_textBox.Hide();
+				// Fokus zurueck auf die Liste: textBox_Leave uebernimmt den Wert sofort (Mono meldet kein Leave fuer ein verborgenes Steuerelement).
+				Focus();
 			}
 		}
 

@@ -162,6 +162,10 @@ namespace ArCalcDotNetDll
 			m_costAssign.Conditions = ArCalcExpression.StringToDBFormel(tbCondition.Text, m_cadObjectKind);
 			CadCraftMod theCraft = cbxCraft.SelectedItem as CadCraftMod;
 			m_costAssign.CraftId = theCraft == null ? 0 : (int)theCraft.Id;
+			// die eingetippte Priorität, auch wenn das Feld sie noch nicht übernommen hat (Mono)
+			decimal prio;
+			if (decimal.TryParse(udPrio.Text, out prio))
+				udPrio.Value = Math.Max(udPrio.Minimum, Math.Min(udPrio.Maximum, prio));
 			m_costAssign.Prio = (int)udPrio.Value;
 
 			if (m_costAssign.Id < 0)

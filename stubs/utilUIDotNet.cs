@@ -115,31 +115,44 @@ namespace utilUIDotNet.Controls.Basic
 
     internal void ShowState()
     {
-      BackColor = m_marked ? SystemColors.Highlight : Color.Empty;
-      ForeColor = m_marked ? SystemColors.HighlightText : (m_state == eState.eSelected ? Color.DarkGreen : Color.Empty);
+      // hell hinterlegt, damit die Schrift auch auf dem grauen Hintergrund des Steuerelements lesbar bleibt
+      BackColor = m_marked ? Color.LightSkyBlue : Color.Empty;
+      ForeColor = m_state == eState.eSelected ? Color.DarkGreen : Color.Empty;
     }
   }
 
   /// <summary>
   /// TreeView mit Mehrfachauswahl (Strg: hinzufügen/entfernen, Umschalt: Bereich unter einem Knoten).
+  /// Maus, Tastatur und Code wählen gleich; der Knoten, den das Steuerelement als gewählt zeigt, ist immer einer der gewählten.
   /// </summary>
   public class MultiSelTreeView : TreeView
   {
     private readonly List<TreeNode> m_selectedNodes = new List<TreeNode>();
+    private bool m_selecting;
+    private bool m_moved;
 
     public MultiSelTreeView()
     {
       HideSelection = false;
     }
 
+    /// <summary>
+    /// die gewählten Knoten; ist keiner mehr im Baum (neu aufgebaut), ist nichts gewählt.
+    /// Einzeln entfernte Knoten gehen bei der nächsten Auswahl, damit eine Schleife über die Auswahl alle sieht
+    /// </summary>
     public List<TreeNode> SelectedNodes
     {
-      get { return m_selectedNodes; }
+      get
+      {
+        if (m_selectedNodes.TrueForAll(n => n.TreeView != this))
+          m_selectedNodes.Clear();
+        return m_selectedNodes;
+      }
     }
 
     public TreeNode FirstSelectedNode
     {
-      get { return m_selectedNodes.Count > 0 ? m_selectedNodes[0] : null; }
+      get { return SelectedNodes.Count > 0 ? m_selectedNodes[0] : null; }
       set { SelectNode(value, false); }
     }
 
@@ -162,14 +175,24 @@ namespace utilUIDotNet.Controls.Basic
           Mark(old, false);
       }
       if (node != null)
-      {
         Mark(node, true);
-        SelectedNode = node;
-      }
+      if (node != null || !add)
+        ShowSelected(node);
+    }
+
+    /// <summary>
+    /// der Knoten, den das Steuerelement als gewählt zeigt; das ist keine neue Auswahl
+    /// </summary>
+    private void ShowSelected(TreeNode node)
+    {
+      m_selecting = true;
+      SelectedNode = node;
+      m_selecting = false;
     }
 
     private void Mark(TreeNode node, bool marked)
     {
+      m_selectedNodes.RemoveAll(n => n.TreeView != this);
       if (marked && !m_selectedNodes.Contains(node))
         m_selectedNodes.Add(node);
       else if (!marked)
@@ -182,14 +205,41 @@ namespace utilUIDotNet.Controls.Basic
       }
     }
 
+    protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
+    {
+      // der gezeigte Knoten ist aus dem Baum genommen oder zugeklappt, das Steuerelement zeigt einen anderen: den wählt niemand
+      m_moved = SelectedNode != null && !IsShown(SelectedNode);
+      base.OnBeforeSelect(e);
+    }
+
+    /// <summary>
+    /// im Baum und nicht unter einem zugeklappten Knoten
+    /// </summary>
+    private bool IsShown(TreeNode node)
+    {
+      for (TreeNode parent = node.Parent; parent != null; parent = parent.Parent)
+        if (!parent.IsExpanded)
+          return false;
+      return node.TreeView == this;
+    }
+
     protected override void OnAfterSelect(TreeViewEventArgs e)
     {
-      if (e.Action != TreeViewAction.Unknown)
+      if (m_moved)
+      {
+        m_moved = false;
+        ShowSelected(null);
+        return;
+      }
+      if (!m_selecting)
       {
         TreeNode anchor = FirstSelectedNode;
         if ((ModifierKeys & Keys.Control) != 0)
         {
-          Mark(e.Node, !m_selectedNodes.Contains(e.Node));
+          bool marked = !m_selectedNodes.Contains(e.Node);
+          Mark(e.Node, marked);
+          if (!marked)
+            ShowSelected(null);
         }
         else if ((ModifierKeys & Keys.Shift) != 0 && anchor != null && anchor.Parent == e.Node.Parent)
         {
@@ -199,6 +249,7 @@ namespace utilUIDotNet.Controls.Basic
           SelectNode(anchor, false);
           for (int i = from; i <= to; i++)
             Mark(siblings[i], true);
+          ShowSelected(e.Node);
         }
         else
         {

@@ -138,14 +138,14 @@ namespace ArCalcCad
         }
 
         /// <summary>
-        /// liest das Objekt aus der Zeichnung und legt es an; null, wenn die Zeichnung es nicht hat
-        /// oder seine Objektart unbekannt ist
+        /// liest das Objekt aus der Zeichnung und legt es an; null, wenn die Zeichnung es nicht hat,
+        /// seine Objektart unbekannt ist oder es (von einer anderen Sitzung) schon in der Datenbank steht
         /// </summary>
         public static CadObjectMod NewCadObject(string cadId)
         {
             BauadObject bauadObject = Bauad.GetObject(cadId);
             CadObjectKindMod kind = bauadObject == null ? null : CadObjectKindBroker.GetObjectKindByName(bauadObject.ObjectKind);
-            if (CadVariant == null || kind == null)
+            if (CadVariant == null || kind == null || CadVariant.IsObjectInDatabase(cadId, true))
                 return null;
             DB db = DB.Get();
             db.Execute("INSERT INTO cad_storey (variant_id, id, building_id, building_name, name) VALUES (@p0, @p1, @p2, @p3, @p4) ON CONFLICT DO NOTHING",

@@ -80,6 +80,7 @@ namespace ArCalc.Tests
         condition.Text = "Dachneigung > 3";
         TestEnv.Click(dlg, "btnOK");
         condition.Text = "Material = \"Beton\"";
+        TestEnv.Field<NumericUpDown>(dlg, "udPrio").Controls.OfType<TextBox>().Single().Text = "4";
         TestEnv.Click(dlg, "btnOK");
       }, TestEnv.Result(DialogResult.OK), TestEnv.Result(DialogResult.OK), TestEnv.Result(DialogResult.OK));
       main.NewCostAssign();
@@ -87,10 +88,11 @@ namespace ArCalc.Tests
       Assert.Equal(3, messages.Count(m => m.Contains("Fehler in der")));
       CostAssignMod rule = CostElementBroker.GetCostElementByName("C2.01010102").CostAssigns.Values.Single(r => r.Conditions != "$1 = \"Beton\" AND $3 = \"außen\"");
       Assert.Equal("&1.1 * 2", rule.Formula);
+      Assert.Equal(4, rule.Prio);
       Assert.Equal("$1 = \"Beton\"", TestEnv.Scalar("SELECT conditions FROM cost_assign WHERE id = " + rule.Id));
 
-      KatalogTreeNode ruleNode = Tree("tvRegeln").FindNode("C2.01010102").Nodes.Cast<KatalogTreeNode>().Single(n => n.AssignId == rule.Id);
-      Tree("tvRegeln").SelectNode(ruleNode, false);
+      // mit der Tastatur gewählt
+      Tree("tvRegeln").SelectedNode = Tree("tvRegeln").FindNode("C2.01010102").Nodes.Cast<KatalogTreeNode>().Single(n => n.AssignId == rule.Id);
       string shownFormula = null;
       TestEnv.Answer(dlg =>
       {
@@ -156,14 +158,18 @@ namespace ArCalc.Tests
       Assert.Equal(12.6, Cost("W1", "C2.01010101"));
       Assert.Equal(1, Cost("W4", "C2.01010101"));
       Assert.False(CadVariantBroker.GetObjectByCADId("W4").Costs["C2.01010101"].Auto);
+      Assert.StartsWith("C2.01010101", TestEnv.DetailContainer.Costs.Items[0].Text);
 
       EliteClipboardData drag = new EliteClipboardData("ArCalc");
       drag.ParamList.Add(new ClipboardDataParamString("Value1", "C4.01010101"));
       ClipboardData dropped = new ClipboardData(drag.GetBuffer());
       DragDropEffects effect = DragDropEffects.None;
       Assert.True(main.HandleDragEnter(0, 0, dropped, ref effect));
+      Select("tvRegeln", "C4.01010101");
       Assert.True(main.HandleDragDrop(0, 0, dropped, new List<string> { "D1" }));
       Assert.Equal(48, Cost("D1", "C4.01010101"));
+      // die Elementarten, aus denen gezogen wird, bleiben; das gezeigte W4 hat Kosten unter C2.01
+      Assert.Equal("C4.01", TestEnv.DetailContainer.CostElement.Name);
 
       // Mono zieht nur serialisierbare Daten
       Assert.True(Tree("tvCad").FindNode("W2").Parent.GetType().IsSerializable);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -81,6 +82,13 @@ namespace ArCalc.Tests
       Assert.Equal(new[] { "W2", "W1" }, main.GetSelectedObjs());
       main.SelectCadObjectList(new List<string> { "W3", "W2" });
       Assert.Equal(new[] { "W3", "W2" }, main.GetSelectedObjs());
+      // die Tastatur wählt wie ein Klick; ein neu aufgebauter Baum hat nichts gewählt
+      CadTree.SelectedNode = CadTree.FindNode("W1");
+      Assert.Equal(new[] { "W1" }, main.GetSelectedObjs());
+      main.ShowAllObj();
+      Assert.Empty(main.GetSelectedObjs());
+      main.ShowAllObj();
+      main.SelectCadObjectList(new List<string> { "W3", "W2" });
 
       DetailContainer detail = TestEnv.DetailContainer;
       Assert.Equal(CadVariantBroker.GetObjectByCADId("W2"), detail.CadDataMod);
@@ -98,6 +106,9 @@ namespace ArCalc.Tests
       main.SelectCadObject("W4", 0);
       Assert.True(CadTree.FindNode("W4").Parent.IsExpanded);
       Assert.False(CadTree.FindNode("W1").Parent.IsExpanded);
+      // das Zuklappen verschiebt die Auswahl des Steuerelements, gewählt bleibt, was der Benutzer gewählt hat
+      main.SelectCadObject("W1", 1);
+      Assert.Equal(new[] { "W4", "W1" }, main.GetSelectedObjs());
     }
 
     [Fact]
@@ -130,6 +141,7 @@ namespace ArCalc.Tests
 
       TestEnv.Scalar("DELETE FROM cad_object_cost WHERE cost_name = 'C4.01010101'");
       TestEnv.Scalar("INSERT INTO cad_object (variant_id, cad_id, building_id, storey_id, object_kind_id, display_text) SELECT variant_id, 'Z1', 1, 1, 1, 'andere Sitzung' FROM cad_object LIMIT 1");
+      TestEnv.EditDrawing(drawing, text => text + "O\tZ1\t1\tWand\tandere Sitzung\n");
       main.UpdateObjects("NEWZ1");
       Assert.Empty(CadVariantBroker.GetObjectByCADId("D1").Costs);
       Assert.NotNull(CadTree.FindNode("Z1"));
@@ -151,19 +163,28 @@ namespace ArCalc.Tests
       main.SelectProject("P1", drawing, false);
 
       string[] listed = null;
-      TestEnv.Answer(form =>
+      Action<Form> delete(string variant) => form =>
       {
         ArCalcTreeView tv = TestEnv.Field<ArCalcTreeView>(form, "tvPrj");
-        listed = tv.Nodes.Cast<TreeNode>().Select(n => n.Text + ":" + n.Nodes[0].Text).ToArray();
-        tv.SelectNode(tv.FindNode("Umbau"), false);
+        listed = listed ?? tv.Nodes.Cast<TreeNode>().Select(n => n.Text + ":" + n.Nodes[0].Text).ToArray();
+        tv.SelectNode(tv.FindNode(variant), false);
         TestEnv.Click(form, "btnDelete");
         form.DialogResult = DialogResult.Cancel;
-      });
+      };
+      TestEnv.Answer(delete("Umbau"));
       main.ManageVarianten();
 
       Assert.Equal(new[] { "P1:Haus", "P2:Umbau" }, listed);
       Assert.Equal(0L, TestEnv.Scalar("SELECT count(*) FROM cad_variant WHERE name = 'Umbau'"));
       Assert.Equal(1L, TestEnv.Scalar("SELECT count(*) FROM cad_variant WHERE name = 'Haus'"));
+
+      // die Variante der offenen Zeichnung: die Zeichnung bekommt wieder eine, NEW geht
+      int variantId = CadVariantBroker.CadVariant.Id;
+      TestEnv.Answer(delete("Haus"));
+      main.ManageVarianten();
+      main.UpdateObjects("NEWW1");
+      Assert.NotEqual(variantId, CadVariantBroker.CadVariant.Id);
+      Assert.NotNull(CadTree.FindNode("W1"));
     }
 
     [Fact]

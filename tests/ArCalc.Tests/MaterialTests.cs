@@ -56,6 +56,7 @@ namespace ArCalc.Tests
     {
       ArCalcMain main = TestEnv.Start();
       string[] unknownBefore = null, unknownAfter = null;
+      bool selectionShown = false;
       List<string> messages = TestEnv.Answer(dlg =>
       {
         ListBox unknown = TestEnv.Field<ListBox>(dlg, "lbUnknown");
@@ -67,7 +68,9 @@ namespace ArCalc.Tests
         tv.SelectNode(tv.Nodes.Cast<TreeNode>().Single(n => n.Text == "Holz"), false);
         TestEnv.Click(dlg, "btnTake");
         unknownAfter = unknown.Items.Cast<string>().ToArray();
-        tv.SelectNode(tv.Nodes.Cast<TreeNode>().Single(n => n.Text == "Holz"), false);
+        // der Baum ist neu aufgebaut: gewählt ist nur, was er als gewählt zeigt; die Tastatur wählt wie ein Klick
+        selectionShown = tv.SelectedNodes.SequenceEqual(tv.SelectedNode == null ? new TreeNode[0] : new[] { tv.SelectedNode });
+        tv.SelectedNode = tv.Nodes.Cast<TreeNode>().Single(n => n.Text == "Holz");
         TestEnv.Click(dlg, "btnSynonym");
         TreeNode fichte = tv.Nodes.Cast<TreeNode>().Single(n => n.Text == "Holz").Nodes.Cast<TreeNode>().Single(n => n.Text == "Fichte");
         TestEnv.Call(dlg, "tvMat_NodeMouseDoubleClick", tv, new TreeNodeMouseClickEventArgs(fichte, MouseButtons.Left, 2, 0, 0));
@@ -79,6 +82,7 @@ namespace ArCalc.Tests
 
       Assert.Equal(new[] { "Holz", "Holz-Metall" }, unknownBefore);
       Assert.Empty(unknownAfter);
+      Assert.True(selectionShown);
       Assert.Contains("'beton' ist schon vorhanden", messages[3]);
       Assert.Equal(new[] { "Holz-Metall", "Lärche" }, Synonyms("Holz"));
       Assert.Equal(new[] { "Stahlbeton" }, Synonyms("Beton"));

@@ -37,7 +37,6 @@ namespace ArCalc.Tests
       Assert.True(textBox.Visible);
       textBox.Text = text;
       TestEnv.Call(listView, "textBox_KeyPress", textBox, new KeyPressEventArgs(key));
-      TestEnv.Call(listView, "textBox_Leave", textBox, EventArgs.Empty);
     }
 
     [Fact]
@@ -158,7 +157,11 @@ namespace ArCalc.Tests
         Application.DoEvents();
 
         DoubleClick(listView, 1, 1);
-        Assert.Equal(listView.Items[1].SubItems[1].Bounds.Location, TestEnv.Field<TextBox>(listView, "m_textBox").Location);
+        Rectangle cell = listView.Items[1].SubItems[1].Bounds;
+        TextBox textBox = TestEnv.Field<TextBox>(listView, "m_textBox");
+        Assert.Equal(cell.Location, textBox.Location);
+        // vorn über der Zelle, nicht unter den Fenstern der ListView
+        Assert.Same(textBox, form.GetChildAtPoint(form.PointToClient(listView.PointToScreen(new Point(cell.X + 2, cell.Y + 2)))));
         Type(listView, "neu");
         Assert.Equal("neu", listView.Items[1].SubItems[1].Text);
         Assert.Equal(1, changed);

@@ -140,7 +140,12 @@ namespace ArCalc.Tests
           return;
         }
         Action<Form> action = queue.Dequeue();
-        form.BeginInvoke(new Action(() => action(form)));
+        form.BeginInvoke(new Action(() =>
+        {
+          // ein Fehler in der Antwort lässt den Dialog nicht offen
+          try { action(form); }
+          catch (Exception ex) { seen.Add(ex.Message); form.DialogResult = DialogResult.Abort; }
+        }));
       };
       timer.Start();
       return seen;
