@@ -391,7 +391,8 @@ namespace ArCalcDotNetDll
                 {
                     if (m_bShowWith || m_bFollowObject)
                     {
-                        if (m_bShowWith)
+                        // folgt der Baum der Auswahl, zeigt er nur deren Elemente (und jeden Knoten nur einmal)
+                        if (m_bShowWith && !m_bFollowObject)
                         {
                             if (costElement.HasCadObj)
                             {

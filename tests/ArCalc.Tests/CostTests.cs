@@ -48,14 +48,15 @@ namespace ArCalc.Tests
       Assert.Null(Tree("tvKatalog").FindNode("E"));
       Assert.Null(Tree("tvKatalog").FindNode("C2.02"));
       Assert.NotNull(Tree("tvKatalog").FindNode("C4.01010101"));
-      main.ShowAllEkp();
-      Assert.NotNull(Tree("tvKatalog").FindNode("E"));
 
+      // auch mit ShowWith folgt der Baum nur der Auswahl
       main.SelectCadObject("W1", 0);
       main.NurSelCadObjs();
       Assert.Null(Tree("tvKatalog").FindNode("C4.01010101"));
       Assert.NotNull(Tree("tvKatalog").FindNode("C2.01010101"));
       main.NurSelCadObjs();
+      main.ShowAllEkp();
+      Assert.NotNull(Tree("tvKatalog").FindNode("E"));
 
       Select("tvKatalog", "C2.0101");
       Assert.Equal(new[] { "C2.01", "C2.0101", "C2.010101", "C2.01010101", "C2.01010102" },
