@@ -207,8 +207,9 @@ namespace utilUIDotNet.Controls.Basic
 
     protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
     {
-      // der gezeigte Knoten ist aus dem Baum genommen oder zugeklappt, das Steuerelement zeigt einen anderen: den wählt niemand
-      m_moved = SelectedNode != null && !IsShown(SelectedNode);
+      // der gezeigte Knoten ist aus dem Baum genommen oder zugeklappt, das Steuerelement zeigt einen anderen: den wählt niemand.
+      // Maus und Tastatur wählen immer
+      m_moved = e.Action == TreeViewAction.Unknown && SelectedNode != null && !IsShown(SelectedNode);
       base.OnBeforeSelect(e);
     }
 
