@@ -80,13 +80,13 @@ namespace ArCalcDotNetDll
       switch( dir)
       {
         case SearchDirectionHint.Left:
-          return FindNearestItemFrom( x, y, -1f, 0f, 1);
+          return FindNearestItemFrom( x, y, -1f, 0f, 0);
         case SearchDirectionHint.Up:
-          return FindNearestItemFrom( x, y, 0f, -1f, 1);
+          return FindNearestItemFrom( x, y, 0f, -1f, 0);
         case SearchDirectionHint.Right:
-          return FindNearestItemFrom( x, y, 1f, 0f, 1);
+          return FindNearestItemFrom( x, y, 1f, 0f, 0);
         case SearchDirectionHint.Down:
-          return FindNearestItemFrom( x, y, 0f, 1f, 1);
+          return FindNearestItemFrom( x, y, 0f, 1f, 0);
         default:
           throw new InvalidEnumArgumentException("dir", (int) dir, typeof (SearchDirectionHint));
       }
@@ -99,7 +99,7 @@ namespace ArCalcDotNetDll
       for( int i = startPos; i < this.Items.Count; i++)
       {
         Point location = this.Items[i].Bounds.Location;
-        if( ((this.Items[i].Bounds.Width > 0) && (this.Items[i].Bounds.Height > 0)) && (((dirX >= 0f) || (location.X <= x)) && ((dirX <= 0f) || (location.X >= x))) && (((dirY >= 0f) || (location.Y <= y)) && ((dirY <= 0f) || (location.Y >= y))))
+        if( ((this.Items[i].Bounds.Width > 0) && (this.Items[i].Bounds.Height > 0)) && (((dirX >= 0f) || (location.X < x)) && ((dirX <= 0f) || (location.X > x))) && (((dirY >= 0f) || (location.Y < y)) && ((dirY <= 0f) || (location.Y > y))))
         {
           int breite = this.DistanceTo( location, x, y);
           if( (minDistance == -1) || (breite < minDistance))

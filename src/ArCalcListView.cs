@@ -302,29 +302,31 @@ namespace ArCalcDotNetDll
 			}
 
 			// länge berechnen.
-			return (int)(this.CreateGraphics( ).MeasureString( sMax , this.Font ).Width);
+			using (Graphics graphics = this.CreateGraphics( ))
+				return (int)(graphics.MeasureString( sMax , this.Font ).Width);
 		}
 
 		// Ueberprüfung ob es einen Eintrag für die angegebene Row/Col gibt.
 		private SubItem GetKey(SubItem cell)
 		{
 			// HashTable durchqueren und nach dem gewüschten Eintrag (inkl. Basis-Eintraege -1/x oder x/-1).
+			SubItem basis = null;
 			try{
 				foreach (SubItem costCell in m_customCells.Keys)			
 				{		
 					if (costCell.m_row == cell.m_row && costCell.m_col == cell.m_col)
 						return costCell;
 					else if (costCell.m_row == -1 && costCell.m_col == cell.m_col)
-						return costCell;
+						basis = costCell;
 					else if (costCell.m_row == cell.m_row && costCell.m_col == -1)
-						return costCell;
+						basis = costCell;
 					else if (costCell.m_row == -1 && costCell.m_col == -1)
-						return costCell;
+						basis = costCell;
 				}
 			} catch (Exception e) {
 				Trace.WriteLine(e.ToString());
 			}
-			return null;
+			return basis;
 		}
 
 		// mousedown wird hier verarbeitet.

@@ -332,7 +332,7 @@ namespace ArCalcDotNetDll
         public void InsertCadObject(CadObjectMod cadObject)
         {
             var treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
-            if (treeNode == null)
+            if (treeNode == null && !(m_bShowWith && cadObject.Costs.Count > 0))
             {
                 int objectIndex = -1;
                 CadTreeNode parenttreeNode = null;
@@ -474,6 +474,7 @@ namespace ArCalcDotNetDll
                 m_tv.BeginUpdate();
 
                 parenttreeNode.Nodes.Remove(treeNode);
+                UpdateParentState(parenttreeNode);
                 if (parenttreeNode.Nodes.Count == 0 && parenttreeNode.Parent != null)
                     parenttreeNode.Parent.Nodes.Remove(parenttreeNode);
                 m_tv.EndUpdate();

@@ -59,7 +59,7 @@ namespace ArCalcDotNetDll
         {
             string title = ArCalcTexte.IDS_OBERBEGRIFF;
             string name = "";
-            NameDlg dlg = new NameDlg(title, name);
+            using (NameDlg dlg = new NameDlg(title, name))
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 name = dlg.Desc;
@@ -100,7 +100,7 @@ namespace ArCalcDotNetDll
             }
             string title = ArCalcTexte.IDS_SYN_FOR + " " + node.Text;
             string name = "";
-            NameDlg dlg = new NameDlg(title, name);
+            using (NameDlg dlg = new NameDlg(title, name))
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 name = dlg.Desc;

@@ -40,6 +40,7 @@ namespace ArCalcDotNetDll
           m_assListLocation = dlg.Location;
       else
           assList.Clear();
+      dlg.Dispose();
     }
 
     public void AssignObjects( AssignerDlg dlg)

@@ -95,6 +95,7 @@ namespace ArCalcDotNetDll
         private void RefreshTabElemArten()
         {
             lbElemArten.Items.Clear();
+            tbCostElem.Text = "";
             if (m_costElem == null || m_costElem.Level < 3)
             {
                 return;
@@ -247,7 +248,6 @@ namespace ArCalcDotNetDll
                 {
                     e.Effect = DragDropEffects.Copy;
                 }
-                e.Effect = DragDropEffects.Copy;
             }
         }
         private void lbElemArten_DragDrop(object sender, DragEventArgs e)

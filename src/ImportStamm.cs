@@ -352,6 +352,7 @@ namespace ArCalcDotNetDll
 		/// <param name="e"></param>
 		private void btnExec_Click(object sender, EventArgs e)
 		{
+			this.DialogResult = DialogResult.Cancel;
 			try
 			{
 				if (cbxMat.Checked || cbxPartition.Checked || cbxObjectType.Checked || cbxBoxPlasterThickness.Checked
@@ -501,6 +502,7 @@ namespace ArCalcDotNetDll
 					HasError = dataImport.HasError
 				};
 				importResult.ShowDialog();
+				importResult.Dispose();
 			}
 			catch (Exception e)
 			{

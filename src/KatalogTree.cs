@@ -242,11 +242,11 @@ namespace ArCalcDotNetDll
                                 costElement.RemoveCadObject(cadObject);
                                 bChanged = true;
                                 cadTree.RefreshCadCost(cadObject);
+                                AdjustMenge(p, costElement);
                                 if (costElement.Haupt > 0 && costElement.CadObjects.Count == 0)
                                 {
                                     p.Parent.Nodes.Remove(p);
                                 }
-                                AdjustMenge(p, costElement);
                             }
                         }
                     }
@@ -275,7 +275,7 @@ namespace ArCalcDotNetDll
                     {
                         CadObjectMod cadObject = caObjectMods[j];
                         CadObjectCostMod cadObjectCost = cadObject.GetCadObjectcostByName(costElement.Name);
-                        if (!bAuto || cadObjectCost.Auto)
+                        if (!bAuto || (cadObjectCost != null && cadObjectCost.Auto))
                         {
                             if (cadObjectCost != null)
                             {

@@ -62,6 +62,7 @@ namespace ArCalcDotNetDll
                 {
                     lineLen--;
                     outLen--;
+                    result.Remove(outLen, 1);
                     lastChar = result[outLen - 1];
                 }
 
@@ -215,7 +216,7 @@ namespace ArCalcDotNetDll
                 return text;
             }
             string first = text.Substring(0, lineEnd);
-            first = first.TrimEnd(new char[] { ' ' });
+            first = first.TrimEnd(new char[] { ' ', '\r' });
             string second = text.Substring(lineEnd + 1);
             second = GetTextLine(second, 0);
             char lastChar = ' ';

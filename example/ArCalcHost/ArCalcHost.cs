@@ -190,7 +190,7 @@ namespace ArCalcHost
       Thread input = new Thread(() =>
       {
         string line;
-        while ((line = Console.In.ReadLine()) != null)
+        while ((line = Console.In.ReadLine()) != null && !form.IsDisposed)
         {
           string command = line;
           form.Invoke(new Action(() => form.Execute(command)));

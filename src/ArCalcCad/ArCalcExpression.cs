@@ -136,7 +136,7 @@ namespace ArCalcCad
                         else
                             sb.Append(Quote(valueKind.Name));
                         if (token.CraftId > 0)
-                            sb.Append('.').Append(dbForm || craft == null ? token.CraftId.ToString() : Quote(craft.Name));
+                            sb.Append('.').Append(dbForm || valueKind == null || craft == null ? token.CraftId.ToString() : Quote(craft.Name));
                         break;
                     case TokenKind.Attribute:
                         CadAttributeIdMod attr;
@@ -204,15 +204,19 @@ namespace ArCalcCad
                     int start = ++pos;
                     while (pos < text.Length && char.IsDigit(text[pos]))
                         pos++;
-                    if (pos == start)
+                    int id;
+                    if (pos == start || !int.TryParse(text.Substring(start, pos - start), NumberStyles.None, CultureInfo.InvariantCulture, out id))
                         return null;
-                    Token token = new Token { Kind = ch == '&' ? TokenKind.Value : TokenKind.Attribute, Id = int.Parse(text.Substring(start, pos - start), CultureInfo.InvariantCulture) };
+                    Token token = new Token { Kind = ch == '&' ? TokenKind.Value : TokenKind.Attribute, Id = id };
                     if (ch == '&' && pos + 1 < text.Length && text[pos] == '.' && char.IsDigit(text[pos + 1]))
                     {
                         start = ++pos;
                         while (pos < text.Length && char.IsDigit(text[pos]))
                             pos++;
-                        token.CraftId = int.Parse(text.Substring(start, pos - start), CultureInfo.InvariantCulture);
+                        int craftId;
+                        if (!int.TryParse(text.Substring(start, pos - start), NumberStyles.None, CultureInfo.InvariantCulture, out craftId))
+                            return null;
+                        token.CraftId = craftId;
                     }
                     tokens.Add(token);
                 }

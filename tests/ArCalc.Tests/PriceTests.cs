@@ -120,6 +120,7 @@ namespace ArCalc.Tests
     public void TexteShowsTheNpkTextsOfTheElementart()
     {
       ArCalcMain main = TestEnv.Start();
+      TestEnv.Scalar("INSERT INTO npk_text (norm_id, haupt, unter, npk_kap, einheit, text) VALUES (1, 311, 3, 314, 'm2', E'Mauerwerk aus  \\nBackstein,\\nsichtbar blei-  \\nbend.')");
       TestEnv.Field<TabControl>(TestEnv.ListContainer, "tabList").SelectedTab = TestEnv.Field<TabPage>(TestEnv.ListContainer, "tpRegeln");
       ArCalcTreeView tv = TestEnv.Field<ArCalcTreeView>(TestEnv.ListContainer, "tvRegeln");
       tv.SelectNode(tv.FindNode("C2.01010101"), false);
@@ -129,6 +130,8 @@ namespace ArCalc.Tests
       window.Close();
       Assert.StartsWith("311 Mauerwerk aus Backsteinen, Wandstärke 17.5 cm.\r\n", text);
       Assert.Contains("312 Mauerwerk aus Backstein, sichtbar bleibend.".Substring(3), text);
+      // Leerzeichen am Zeilenende
+      Assert.Contains("Mauerwerk aus Backstein,\r\nsichtbar bleibend.\r\n03", text);
 
       tv.SelectNode(tv.FindNode("C2.0101"), false);
       System.Collections.Generic.List<string> messages = TestEnv.Answer(TestEnv.Result(DialogResult.OK));
@@ -147,7 +150,7 @@ namespace ArCalc.Tests
         listView.Columns.Add("A", 80);
         listView.Columns.Add("B", 80);
         listView.Columns.Add("C", 80);
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < 10; i++)
           listView.Items.Add(new ListViewItem(new[] { "a" + i, "b" + i, "c" + i }));
         listView.AddEditableCell(1, 1);
         listView.AddComboBoxCell(-1, 2, new[] { "x", "y" });
@@ -175,10 +178,19 @@ namespace ArCalc.Tests
         combo.SelectedIndex = 1;
         Assert.Equal("y", listView.Items[2].SubItems[2].Text);
         Assert.Equal(2, changed);
+        // die genaue Zelle geht der ganzen Spalte vor
+        for (int i = 3; i < 10; i++)
+        {
+          listView.AddEditableCell(i, 2);
+          DoubleClick(listView, i, 2);
+          Type(listView, "z");
+        }
 
         DoubleClick(listView, 0, 1);
         Assert.False(TestEnv.Field<TextBox>(listView, "m_textBox").Visible);
         Assert.Equal(1, listView.FindNearestItem(SearchDirectionHint.Down, 0));
+        Assert.Equal(2, listView.FindNearestItem(SearchDirectionHint.Down, 1));
+        Assert.Equal(0, listView.FindNearestItem(SearchDirectionHint.Up, 1));
       }
     }
   }

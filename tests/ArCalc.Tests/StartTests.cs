@@ -37,6 +37,7 @@ namespace ArCalc.Tests
       {
         process.StandardInput.WriteLine("GetNameOfProject P1");
         process.StandardInput.WriteLine("Exit");
+        process.StandardInput.WriteLine("GetNameOfProject P1");
         string output = process.StandardOutput.ReadToEnd();
         string errors = process.StandardError.ReadToEnd();
         Assert.True(process.WaitForExit(60000));
