@@ -332,7 +332,7 @@ namespace ArCalcDotNetDll
         public void InsertCadObject(CadObjectMod cadObject)
         {
             var treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
-            if (treeNode == null && !(m_bShowWith && cadObject.Costs.Count > 0))
+            if (treeNode == null)
             {
                 int objectIndex = -1;
                 CadTreeNode parenttreeNode = null;

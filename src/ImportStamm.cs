@@ -67,7 +67,7 @@ namespace ArCalcDotNetDll
 			// 
 			// btnExec
 			// 
-			this.btnExec.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.btnExec.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.btnExec.Location = new System.Drawing.Point(177, 373);
 			this.btnExec.Margin = new System.Windows.Forms.Padding(4, 5, 4, 5);
 			this.btnExec.Name = "btnExec";
@@ -352,7 +352,6 @@ namespace ArCalcDotNetDll
 		/// <param name="e"></param>
 		private void btnExec_Click(object sender, EventArgs e)
 		{
-			this.DialogResult = DialogResult.Cancel;
 			try
 			{
 				if (cbxMat.Checked || cbxPartition.Checked || cbxObjectType.Checked || cbxBoxPlasterThickness.Checked
