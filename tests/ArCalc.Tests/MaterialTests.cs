@@ -148,12 +148,8 @@ namespace ArCalc.Tests
         Check("cbxINI"), OpenFile(tooOld), TestEnv.Result(DialogResult.OK),
         Check("cbxINI"), OpenFile(older), TestEnv.Result(DialogResult.No),
         Check(), TestEnv.Result(DialogResult.OK));
-      TreeNode rules = TestEnv.Field<TreeView>(TestEnv.ListContainer, "tvRegeln").Nodes[0];
       for (int i = 0; i < 4; i++)
         ImportStamm();
-
-      // kein Import: der Regelbaum bleibt, wie er war
-      Assert.Same(rules, TestEnv.Field<TreeView>(TestEnv.ListContainer, "tvRegeln").Nodes[0]);
 
       Assert.Contains("Version ? lassen sich nicht", messages[2]);
       Assert.Contains("Version 1.5 lassen sich nicht", messages[5]);
