@@ -73,7 +73,7 @@ namespace ArCalcDotNetDll
 		public ArCalcListView()
 		{
 			components = new System.ComponentModel.Container();
-			m_iLague = new System.Windows.Forms.ImageList( this.components);
+			m_imageList = new System.Windows.Forms.ImageList( this.components);
 
 			// m_textbox initialisieren.
 			m_textBox.Visible = false;
@@ -251,8 +251,8 @@ namespace ArCalcDotNetDll
 				if (m_row != -1 && m_col != -1)
 				{
 					// Ermitteln ob sich ein Eintrag für dieses ListViewItem in der HashTable befindet.
-					SubItem cost = GetKey(new SubItem(m_row, m_col));
-					if (cost != null)
+					SubItem cell = GetKey(new SubItem(m_row, m_col));
+					if (cell != null)
 					{
 
 						// gemeinsame Variablen.
@@ -263,9 +263,9 @@ namespace ArCalcDotNetDll
 						ValidateAndAddSubItems();
 
 						// Wurde eine ComboBox definiert?
-						if (m_customCells[cost] == null)
+						if (m_customCells[cell] == null)
 							ShowTextBox(loc, sz);
-						else ShowComboBox(loc, sz, (StringCollection)m_customCells[cost]);
+						else ShowComboBox(loc, sz, (StringCollection)m_customCells[cell]);
 					}
 				}
 			} catch (Exception ex) {
@@ -312,16 +312,16 @@ namespace ArCalcDotNetDll
 			// HashTable durchqueren und nach dem gewüschten Eintrag (inkl. Basis-Eintraege -1/x oder x/-1).
 			SubItem basis = null;
 			try{
-				foreach (SubItem costCell in m_customCells.Keys)			
+				foreach (SubItem key in m_customCells.Keys)			
 				{		
-					if (costCell.m_row == cell.m_row && costCell.m_col == cell.m_col)
-						return costCell;
-					else if (costCell.m_row == -1 && costCell.m_col == cell.m_col)
-						basis = costCell;
-					else if (costCell.m_row == cell.m_row && costCell.m_col == -1)
-						basis = costCell;
-					else if (costCell.m_row == -1 && costCell.m_col == -1)
-						basis = costCell;
+					if (key.m_row == cell.m_row && key.m_col == cell.m_col)
+						return key;
+					else if (key.m_row == -1 && key.m_col == cell.m_col)
+						basis = key;
+					else if (key.m_row == cell.m_row && key.m_col == -1)
+						basis = key;
+					else if (key.m_row == -1 && key.m_col == -1)
+						basis = key;
 				}
 			} catch (Exception e) {
 				Trace.WriteLine(e.ToString());
@@ -369,9 +369,9 @@ namespace ArCalcDotNetDll
 		// Einen KEY-Press-Event abfangen und je nach gedrückten Key den edit-Modus abbrechen.
 		private void textBox_KeyPress(object sender, KeyPressEventArgs e)
 		{		
-			if (e.KeyChar == (char)27 || e.KeyChar == (char)13)
+			if (e.KeyChar == (char)Keys.Escape || e.KeyChar == (char)Keys.Enter)
 			{
-				if (e.KeyChar == (char)27)
+				if (e.KeyChar == (char)Keys.Escape)
 					m_bCancel = true;
 				else m_bCancel = false;	
 				

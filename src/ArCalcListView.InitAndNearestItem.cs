@@ -13,7 +13,7 @@ namespace ArCalcDotNetDll
   {
     private IContainer components = null;
 
-    private ImageList m_iLague;
+    private ImageList m_imageList;
 
     private Boolean m_noSort = false;
 
@@ -39,11 +39,11 @@ namespace ArCalcDotNetDll
       this.Anchor = System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom;
       this.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this.Dock = System.Windows.Forms.DockStyle.Fill;
-      this.m_iLague.ColorDepth = ColorDepth.Depth8Bit;
+      this.m_imageList.ColorDepth = ColorDepth.Depth8Bit;
       this.HideSelection = false;
-      this.LargeImageList = this.m_iLague;
+      this.LargeImageList = this.m_imageList;
       this.ShowItemToolTips = true;
-      this.SmallImageList = this.m_iLague;
+      this.SmallImageList = this.m_imageList;
       this.View = System.Windows.Forms.View.Details;
 
       IntPtr extStyle = ArCalcWin32.SendMessage( Handle, ArCalcWin32.LVM_GETEXTENDEDLISTVIEWSTYLE, IntPtr.Zero, IntPtr.Zero);
@@ -101,11 +101,11 @@ namespace ArCalcDotNetDll
         Point location = this.Items[i].Bounds.Location;
         if( ((this.Items[i].Bounds.Width > 0) && (this.Items[i].Bounds.Height > 0)) && (((dirX >= 0f) || (location.X < x)) && ((dirX <= 0f) || (location.X > x))) && (((dirY >= 0f) || (location.Y < y)) && ((dirY <= 0f) || (location.Y > y))))
         {
-          int breite = this.DistanceTo( location, x, y);
-          if( (minDistance == -1) || (breite < minDistance))
+          int distance = this.DistanceTo( location, x, y);
+          if( (minDistance == -1) || (distance < minDistance))
           {
             index = i;
-            minDistance = breite;
+            minDistance = distance;
           }
         }
       }
