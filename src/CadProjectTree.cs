@@ -464,13 +464,10 @@ namespace ArCalcDotNetDll
 
         public void DeleteCadObject(CadObjectMod cadObject)
         {
-            CadTreeNode treeNode = null;
-            CadTreeNode parenttreeNode = null;
-
-            treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
+            CadTreeNode treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
             if (treeNode != null)
             {
-                parenttreeNode = (CadTreeNode)treeNode.Parent;
+                CadTreeNode parenttreeNode = (CadTreeNode)treeNode.Parent;
                 m_tv.BeginUpdate();
 
                 parenttreeNode.Nodes.Remove(treeNode);
@@ -483,8 +480,7 @@ namespace ArCalcDotNetDll
 
         public void UpdateCadObject(CadObjectMod cadObject)
         {
-            CadTreeNode treeNode = null;
-            treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
+            CadTreeNode treeNode = (CadTreeNode)m_tv.FindNode(cadObject.CadId);
             if (treeNode != null)
             {
                 treeNode.Text = cadObject.DisplayText;

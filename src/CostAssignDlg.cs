@@ -68,7 +68,7 @@ namespace ArCalcDotNetDll
 			foreach (KeyValuePair<string, CadObjectKindMod> pair in CadObjectKindBroker.ObjectKinds)
 			{
 				CadObjectKindMod aKind = pair.Value;
-				if (aKind.Id > 0 && !CadObjectKindBroker.FilterForCost((int)aKind.Id))
+				if (aKind.Id > 0 && !CadObjectKindBroker.FilterForCost(aKind.Id))
 					cbxObjectKind.Items.Add(aKind);
 			}
 			if (m_costAssign.ObjectKind != null)
@@ -161,7 +161,7 @@ namespace ArCalcDotNetDll
 			m_costAssign.Formula = ArCalcExpression.StringToDBFormel(tbFormula.Text, m_cadObjectKind);
 			m_costAssign.Conditions = ArCalcExpression.StringToDBFormel(tbCondition.Text, m_cadObjectKind);
 			CadCraftMod theCraft = cbxCraft.SelectedItem as CadCraftMod;
-			m_costAssign.CraftId = theCraft == null ? 0 : (int)theCraft.Id;
+			m_costAssign.CraftId = theCraft == null ? 0 : theCraft.Id;
 			// die eingetippte Priorität, auch wenn das Feld sie noch nicht übernommen hat (Mono)
 			decimal prio;
 			if (decimal.TryParse(udPrio.Text, out prio))

@@ -105,8 +105,7 @@ namespace ArCalcDotNetDll
             SortedList<string, CostElementMod> arten = CostElementBroker.GetElementArten(m_costElem);
             foreach (KeyValuePair<string, CostElementMod> kvp in arten)
             {
-                CostElementMod cosElem = kvp.Value;
-                lbElemArten.Items.Add(cosElem);
+                lbElemArten.Items.Add(kvp.Value);
             }
         }
 
@@ -169,7 +168,7 @@ namespace ArCalcDotNetDll
                 {
                     string formulaName = "";
                     CadObjectFormulaMod formula = kvp.Value;
-                    bool withFormula = ((formula.Formula.Length == 0) || (formula.Formula[0] != '+')) ? true : false;
+                    bool withFormula = (formula.Formula.Length == 0) || (formula.Formula[0] != '+');
                     if (withFormula)
                     {
                         CadObjectValueMod cadObjectValueMod = cadObjectMod.GetValueByValueId(formula.ValueId);

@@ -266,7 +266,7 @@ namespace ArCalcDotNetDll
             CostElementBroker.CostElements.Values.CopyTo(ceMods, 0);
             for (int i = 0; i < ceMods.Length; i++)
             {
-                CostElementMod costElement = (CostElementMod)ceMods[i];
+                CostElementMod costElement = ceMods[i];
                 if (costElement.CadObjects.Count > 0)
                 {
                     CadObjectMod[] caObjectMods = new CadObjectMod[costElement.CadObjects.Count];

@@ -54,7 +54,7 @@ namespace ArCalcDotNetDll
                 return;
             if (Typ == eTypes.eCostAssign)
             {
-                CostElementMod CatalogModelElement = CostElementBroker.GetCostElementByName(((KatalogTreeNode)Parent).Name);
+                CostElementMod CatalogModelElement = CostElementBroker.GetCostElementByName(Parent.Name);
                 CostAssignMod ModCatalogElement = CatalogModelElement.GetCostAssignById(AssignId);
                 if (ModCatalogElement != null)
                 {

@@ -14,7 +14,7 @@ namespace ArCalcDotNetDll
     {
         if (reports == null)
         {
-            reports = SystemUtil.IsBim2Cost() && !SystemUtil.IsBimConnect() ? new ArCalcCostReports() : (ArCalcCadReports)new ArCalcCad.ArCalcCadReports();
+            reports = SystemUtil.IsBim2Cost() && !SystemUtil.IsBimConnect() ? new ArCalcCostReports() : new ArCalcCadReports();
         }
 
         reports.Initialize();
