@@ -114,12 +114,12 @@ namespace ArCalcDotNetDll
                 CadSubstValueMod newCsv = CadSubstValueBroker.CreateSubstValue(name, attrId, true, csv.Id);
                 if (newCsv != null)
                 {
-                    MatTreeNode node1 = new MatTreeNode(newCsv.Value, MatTreeNode.eTypes.eSynonym);
-                    node1.Id = newCsv.Id;
-                    node.Nodes.Add(node1);
+                    MatTreeNode synNode = new MatTreeNode(newCsv.Value, MatTreeNode.eTypes.eSynonym);
+                    synNode.Id = newCsv.Id;
+                    node.Nodes.Add(synNode);
                     node.ExpandAll();
-                    m_tv.FirstSelectedNode = node1;
-                    node1.EnsureVisible();
+                    m_tv.FirstSelectedNode = synNode;
+                    synNode.EnsureVisible();
                 }
             }
             return true;

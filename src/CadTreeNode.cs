@@ -45,7 +45,7 @@ namespace ArCalcDotNetDll
         public bool DeleteCadObjectCost()
         {
             CadObjectMod cadObject = CadVariantBroker.GetObjectByObjectId(Id);
-            CadObjectCostMod cost = cadObject == null || Parent == null ? null : cadObject.GetCadObjectcostByName(Parent.Name);
+            CadObjectCostMod cost = cadObject == null || Parent == null ? null : cadObject.GetCadObjectCostByName(Parent.Name);
             if (cost == null)
                 return false;
             cadObject.DeleteCadObjectCost(cost);

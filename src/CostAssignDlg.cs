@@ -59,8 +59,8 @@ namespace ArCalcDotNetDll
 		public void FillComboBoxes()
 		{
 			cbxCraft.Items.Clear();
-			foreach (KeyValuePair<int, CadCraftMod> pairCraut in CadCraftBroker.Crafts)
-				cbxCraft.Items.Add(pairCraut.Value);
+			foreach (KeyValuePair<int, CadCraftMod> pairCraft in CadCraftBroker.Crafts)
+				cbxCraft.Items.Add(pairCraft.Value);
 
 			cbxCraft.SelectedIndex = 0;
 

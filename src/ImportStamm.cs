@@ -271,7 +271,7 @@ namespace ArCalcDotNetDll
 			this.Name = "ImportStamm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "BIM#41#Import von Stammdaten";
-			this.Load += new System.EventHandler(this.ExpImpStamm_Load);
+			this.Load += new System.EventHandler(this.ImportStamm_Load);
 			this.gbExpImp.ResumeLayout(false);
 			this.gbExpImp.PerformLayout();
 			this.ResumeLayout(false);
@@ -297,7 +297,7 @@ namespace ArCalcDotNetDll
 
 		#region Button-Click - Ereignis-Methoden
 
-		private void ExpImpStamm_Load(object sender, EventArgs e)
+		private void ImportStamm_Load(object sender, EventArgs e)
 		{
 			this.gbExpImp.Text = ArCalcTexte.IDS_IMPORT_STAMM_WHAT;
 
@@ -383,16 +383,16 @@ namespace ArCalcDotNetDll
 			bool bImport = false;
 
 			// Datei öffnen
-			OpenFileDialog openFileDialog1 = new OpenFileDialog();
-			openFileDialog1.Filter = ArCalcTexte.IDS_STAMM_FILE_FILTER;
-			openFileDialog1.RestoreDirectory = true;
-			if (openFileDialog1.ShowDialog() == DialogResult.OK)
+			OpenFileDialog openFileDialog = new OpenFileDialog();
+			openFileDialog.Filter = ArCalcTexte.IDS_STAMM_FILE_FILTER;
+			openFileDialog.RestoreDirectory = true;
+			if (openFileDialog.ShowDialog() == DialogResult.OK)
 			{
 				double version = 0.0;
 				try
 				{
 					Stream myStream;
-					if ((myStream = openFileDialog1.OpenFile()) != null)
+					if ((myStream = openFileDialog.OpenFile()) != null)
 					{
 						// Prüfung der Version
 						using (StreamReader reader = new StreamReader(myStream, Encoding.UTF8))
@@ -436,7 +436,7 @@ namespace ArCalcDotNetDll
 				if (bImport)
 				{
 					System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
-					bImport = Import(openFileDialog1.FileName, version);
+					bImport = Import(openFileDialog.FileName, version);
 					System.Windows.Forms.Cursor.Current = Cursors.Default;
 				}
 			}

@@ -60,10 +60,10 @@ namespace ArCalcDotNetDll
                 KatalogTreeNode node = (KatalogTreeNode)found;
                 for (int i = 0; i < node.Nodes.Count; i++)
                 {
-                    KatalogTreeNode node1 = (KatalogTreeNode)node.Nodes[i];
-                    if (node1.Typ == KatalogTreeNode.eTypes.eCostAssign)
+                    KatalogTreeNode child = (KatalogTreeNode)node.Nodes[i];
+                    if (child.Typ == KatalogTreeNode.eTypes.eCostAssign)
                     {
-                        node.Nodes.Remove(node1);
+                        node.Nodes.Remove(child);
                         i--;
                     }
                 }
@@ -141,11 +141,11 @@ namespace ArCalcDotNetDll
                 }
                 CadObjectMod cadObject = pair.Value;
                 CadObjectCostMod cadObjectCost = null;
-                foreach (KeyValuePair<string, CadObjectCostMod> pair1 in cadObject.Costs)
+                foreach (KeyValuePair<string, CadObjectCostMod> pairCost in cadObject.Costs)
                 {
-                    if (pair1.Value.CostName == costElement.Name)
+                    if (pairCost.Value.CostName == costElement.Name)
                     {
-                        cadObjectCost = pair1.Value;
+                        cadObjectCost = pairCost.Value;
                         break;
                     }
                 }
@@ -269,12 +269,12 @@ namespace ArCalcDotNetDll
                 CostElementMod costElement = ceMods[i];
                 if (costElement.CadObjects.Count > 0)
                 {
-                    CadObjectMod[] caObjectMods = new CadObjectMod[costElement.CadObjects.Count];
-                    costElement.CadObjects.Values.CopyTo(caObjectMods, 0);
-                    for (int j = 0; j < caObjectMods.Length; j++)
+                    CadObjectMod[] cadObjectMods = new CadObjectMod[costElement.CadObjects.Count];
+                    costElement.CadObjects.Values.CopyTo(cadObjectMods, 0);
+                    for (int j = 0; j < cadObjectMods.Length; j++)
                     {
-                        CadObjectMod cadObject = caObjectMods[j];
-                        CadObjectCostMod cadObjectCost = cadObject.GetCadObjectcostByName(costElement.Name);
+                        CadObjectMod cadObject = cadObjectMods[j];
+                        CadObjectCostMod cadObjectCost = cadObject.GetCadObjectCostByName(costElement.Name);
                         if (!bAuto || (cadObjectCost != null && cadObjectCost.Auto))
                         {
                             if (cadObjectCost != null)
@@ -304,7 +304,7 @@ namespace ArCalcDotNetDll
             KatalogTreeNode root = new KatalogTreeNode(txt, KatalogTreeNode.eTypes.eNone);
             m_tv.Nodes.Add(root);
 
-            TreeNode tmpNode = root;
+            TreeNode parentNode = root;
 
             KatalogTreeNode node1 = null;
             KatalogTreeNode node2 = null;
@@ -323,13 +323,13 @@ namespace ArCalcDotNetDll
                 {
                     node1 = n;
                     node1.Typ = KatalogTreeNode.eTypes.eGrobElement;
-                    tmpNode = root;
+                    parentNode = root;
                 }
                 else if (costElement.Level == 2)
                 {
                     node2 = n;
                     node2.Typ = KatalogTreeNode.eTypes.eElementGruppe;
-                    tmpNode = node1;
+                    parentNode = node1;
                 }
                 else if (costElement.Level == 3)
                 {
@@ -337,14 +337,14 @@ namespace ArCalcDotNetDll
                     node3 = n;
                     node4 = n;
                     node3.Typ = KatalogTreeNode.eTypes.eCostElement;
-                    tmpNode = node2;
+                    parentNode = node2;
                 }
                 else if (costElement.Level == 4)
                 {
                     node = n;
                     node4 = n;
                     node4.Typ = KatalogTreeNode.eTypes.eTeilElement;
-                    tmpNode = node3;
+                    parentNode = node3;
                     if (!m_bRegeln)
                     {
                         double value = costElement.Value;
@@ -358,7 +358,7 @@ namespace ArCalcDotNetDll
                 {
                     node = n;
                     node.Typ = KatalogTreeNode.eTypes.eEAGruppe;
-                    tmpNode = node4;
+                    parentNode = node4;
                     if (!m_bRegeln)
                     {
                         double value = costElement.Value;
@@ -373,7 +373,7 @@ namespace ArCalcDotNetDll
                     if (costElement.Level != 6 || (!m_bRegeln && costElement.CadObjects.Count == 0))
                         continue;
                     n.Typ = KatalogTreeNode.eTypes.eElementart;
-                    tmpNode = node;
+                    parentNode = node;
                     if (!m_bRegeln)
                     {
                         double value = costElement.Value;
@@ -385,7 +385,7 @@ namespace ArCalcDotNetDll
                 }
                 if (m_bRegeln)
                 {
-                    tmpNode.Nodes.Add(n);
+                    parentNode.Nodes.Add(n);
                 }
                 else
                 {
@@ -396,27 +396,27 @@ namespace ArCalcDotNetDll
                         {
                             if (costElement.HasCadObj)
                             {
-                                tmpNode.Nodes.Add(n);
+                                parentNode.Nodes.Add(n);
                             }
                         }
                         if (m_bFollowObject)
                         {
                             if (IsCadObjectInList(costElement.CadObjects))
                             {
-                                tmpNode.Nodes.Add(n);
+                                parentNode.Nodes.Add(n);
                             }
                             else
                             {
                                 if (costElement.HasCadObj)
                                 {
-                                    foreach (KeyValuePair<string, CostElementMod> pair1 in costElements)
+                                    foreach (KeyValuePair<string, CostElementMod> pairDescendant in costElements)
                                     {
-                                        CostElementMod costElement1 = pair1.Value;
-                                        if (costElement1.Name.StartsWith(costElement.Name))
+                                        CostElementMod descendant = pairDescendant.Value;
+                                        if (descendant.Name.StartsWith(costElement.Name))
                                         {
-                                            if (IsCadObjectInList(costElement1.CadObjects))
+                                            if (IsCadObjectInList(descendant.CadObjects))
                                             {
-                                                tmpNode.Nodes.Add(n);
+                                                parentNode.Nodes.Add(n);
                                                 break;
                                             }
                                         }
@@ -427,7 +427,7 @@ namespace ArCalcDotNetDll
                     }
                     else
                     {
-                        tmpNode.Nodes.Add(n);
+                        parentNode.Nodes.Add(n);
                     }
                 }
 

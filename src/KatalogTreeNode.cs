@@ -34,15 +34,15 @@ namespace ArCalcDotNetDll
         {
             if (Typ == eTypes.eCostAssign)
             {
-                KatalogTreeNode ModelElement = (KatalogTreeNode)Parent;
-                CostElementMod ModCostElement = CostElementBroker.GetCostElementByName(ModelElement.Name);
-                CostAssignMod ModCatalogElement = ModCostElement.GetCostAssignById(AssignId);
+                KatalogTreeNode parentNode = (KatalogTreeNode)Parent;
+                CostElementMod costElement = CostElementBroker.GetCostElementByName(parentNode.Name);
+                CostAssignMod costAssign = costElement.GetCostAssignById(AssignId);
 
                 if (MessageControl.Show(ArCalcTexte.IDS_DEL_ZUORDNUNG_FRAGE, ArCalcTexte.IDS_MSGBOX_TITEL_FRAGE, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                 {
-                    CostAssignBroker.DeleteCostAssign(ModCatalogElement);
-                    ModCostElement.CostAssigns.Remove(AssignId);
-                    ModelElement.Nodes.Remove(this);
+                    CostAssignBroker.DeleteCostAssign(costAssign);
+                    costElement.CostAssigns.Remove(AssignId);
+                    parentNode.Nodes.Remove(this);
                 }
             }
         }
@@ -54,13 +54,13 @@ namespace ArCalcDotNetDll
                 return;
             if (Typ == eTypes.eCostAssign)
             {
-                CostElementMod CatalogModelElement = CostElementBroker.GetCostElementByName(Parent.Name);
-                CostAssignMod ModCatalogElement = CatalogModelElement.GetCostAssignById(AssignId);
-                if (ModCatalogElement != null)
+                CostElementMod costElement = CostElementBroker.GetCostElementByName(Parent.Name);
+                CostAssignMod costAssign = costElement.GetCostAssignById(AssignId);
+                if (costAssign != null)
                 {
-                    CostAssignDlg dlgKatalogElement = new CostAssignDlg(ModCatalogElement);
-                    dlgKatalogElement.ShowDialog();
-                    regelTree.RefreshCostAssign(CatalogModelElement);
+                    CostAssignDlg dlg = new CostAssignDlg(costAssign);
+                    dlg.ShowDialog();
+                    regelTree.RefreshCostAssign(costElement);
                 }
             }
         }
@@ -75,19 +75,19 @@ namespace ArCalcDotNetDll
                 tv.FirstSelectedNode = Parent;
             }
             KatalogTreeNode SelectedNode = (KatalogTreeNode)tv.FirstSelectedNode;
-            CostElementMod CatalogModelElement = CostElementBroker.GetCostElementByName(SelectedNode.Name);
-            if (CatalogModelElement == null)
+            CostElementMod costElement = CostElementBroker.GetCostElementByName(SelectedNode.Name);
+            if (costElement == null)
                 return;
 
-            CostAssignMod ModCatalogElement = new CostAssignMod();
+            CostAssignMod costAssign = new CostAssignMod();
 
-            ModCatalogElement.CostName = CatalogModelElement.Name;
+            costAssign.CostName = costElement.Name;
 
-            CostAssignDlg dlgKatalogElement = new CostAssignDlg(ModCatalogElement);
+            CostAssignDlg dlg = new CostAssignDlg(costAssign);
 
-            if (dlgKatalogElement.ShowDialog() == DialogResult.OK)
+            if (dlg.ShowDialog() == DialogResult.OK)
             {
-                regelTree.RefreshCostAssign(CatalogModelElement);
+                regelTree.RefreshCostAssign(costElement);
                 SelectedNode.Expand();
             }
         }

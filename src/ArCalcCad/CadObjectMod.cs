@@ -160,7 +160,7 @@ namespace ArCalcCad
             return vals;
         }
 
-        public CadObjectCostMod GetCadObjectcostByName(string costName)
+        public CadObjectCostMod GetCadObjectCostByName(string costName)
         {
             CadObjectCostMod cost;
             return Costs.TryGetValue(costName, out cost) ? cost : null;
@@ -171,7 +171,7 @@ namespace ArCalcCad
         /// </summary>
         public CadObjectCostMod SetCadObjectCost(string costName, double value, string formula, bool auto)
         {
-            CadObjectCostMod cost = GetCadObjectcostByName(costName);
+            CadObjectCostMod cost = GetCadObjectCostByName(costName);
             if (cost == null)
             {
                 cost = new CadObjectCostMod { CostName = costName };

@@ -113,7 +113,7 @@ namespace ArCalcCost
                 costElement.HasCadObj = costElement.CadObjects.Count > 0;
                 foreach (CadObjectMod cadObject in costElement.CadObjects.Values)
                 {
-                    CadObjectCostMod cost = cadObject.GetCadObjectcostByName(costElement.Name);
+                    CadObjectCostMod cost = cadObject.GetCadObjectCostByName(costElement.Name);
                     if (cost != null)
                         costElement.Value += cost.Value;
                 }

@@ -24,7 +24,7 @@ namespace ArCalc.Tests
 
     private static double Cost(string cadId, string costName)
     {
-      CadObjectCostMod cost = CadVariantBroker.GetObjectByCADId(cadId).GetCadObjectcostByName(costName);
+      CadObjectCostMod cost = CadVariantBroker.GetObjectByCADId(cadId).GetCadObjectCostByName(costName);
       return cost == null ? -1 : cost.Value;
     }
 
